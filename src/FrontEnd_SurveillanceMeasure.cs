@@ -132,7 +132,7 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                         }
                     }
 
-                    strRes = FT.FECommonMethod.ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                    strRes = ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
                     Page.Response.Write(strRes);
                     return true;
                 }
