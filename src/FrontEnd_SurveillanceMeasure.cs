@@ -63,6 +63,10 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                 if (nvQS["DBIP"] != null)
                 {
                     DBIP = nvQS["DBIP"].Trim();
+                    if (Array.IndexOf(ConfigManager.DB_SERVERS.Split(','), DBIP) < 0)
+                    {
+                        throw new ArgumentException("DBIP is not in DB_SERVERS: " + DBIP);
+                    }
                 }
 
                 if (nvQS["DBName"] != null)

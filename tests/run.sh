@@ -43,6 +43,7 @@ check "wrong TDES key" "" "$(get -d type=2 --data-urlencode "enct=$(tdes "$q" wr
 check "wrong TDES key logged" 1 "$(lastlog)"
 check "broken enct" "" "$(get -d type=1 -d 'enct=%25%25')"
 check "broken enct logged" 1 "$(lastlog)"
+check "DBIP not in DB_SERVERS (localhost, the same database)" "" "$(get --data "${q/127.0.0.1/localhost}")"
 
 echo "$passed passed, $failed failed"
 [ "$failed" == 0 ]

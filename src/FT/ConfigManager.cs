@@ -8,5 +8,10 @@ namespace FT
         {
             get { return ConfigurationManager.AppSettings["WAVE_API_KEY"]; }
         }
+
+        public static string DB_SERVERS
+        {
+            get { return ConfigurationManager.AppSettings["DB_SERVERS"]; }
+        }
     }
 }
