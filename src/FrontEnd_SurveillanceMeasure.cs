@@ -26,10 +26,10 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
         {
             try
             {
-                string requestType = Convert.ToString(Request.QueryString["type"]);
+                string requestType = Request.QueryString["type"];
                 if ((requestType == "1" || requestType == "2") && (Request.QueryString["enct"] != null))
                 {
-                    string encyptedParameter = Convert.ToString(Request.QueryString["enct"]);
+                    string encyptedParameter = Request.QueryString["enct"];
                     if (requestType == "1")
                     {
                         string queryString = string.Empty;
@@ -57,7 +57,7 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                 else
                 {
                     nvQS = Request.QueryString;
-                    ErrorLog.WriteLog("SurveillanceMeasure.aspx", "1.Backworrd Compatible", String.Join("|", new object[] { MaskPassword(nvQS) }));
+                    ErrorLog.WriteLog("SurveillanceMeasure.aspx", "1.Backworrd Compatible", MaskPassword(nvQS));
                 }
 
                 if (nvQS["DBIP"] != null)
@@ -110,7 +110,7 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                 {
                     for (int i = 0; i < ss.Length; i++)
                     {
-                        dtNew.Columns.Add(ss[i].Trim().ToString());
+                        dtNew.Columns.Add(ss[i].Trim());
                     }
                 }
 
@@ -123,7 +123,7 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                 connBuilder["Pwd"] = DBPWD;
                 connString = connBuilder.ConnectionString;
                 Microsoft.Practices.EnterpriseLibrary.Data.Database FeedDB = Microsoft.Practices.EnterpriseLibrary.Data.DatabaseFactory.CreateDatabase(connString, true);
-                DataSet ds = FeedDB.ExecuteDataSet("stp_LoadSMBlocking", new object[] { strVersion });
+                DataSet ds = FeedDB.ExecuteDataSet("stp_LoadSMBlocking", strVersion);
                 if (ds != null && ds.Tables[0].Rows.Count > 0)
                 {
                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
@@ -132,11 +132,11 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                         dtNew.Rows.Add(dr);
                         for (int j = 0; j < ss.Length; j++)
                         {
-                            dtNew.Rows[i][ss[j].Trim().ToString()] = ds.Tables[0].Rows[i][ss[j].Trim().ToString()];
+                            dtNew.Rows[i][ss[j].Trim()] = ds.Tables[0].Rows[i][ss[j].Trim()];
                         }
                     }
 
-                    strRes = ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                    strRes = ProcessDataTable(dtNew, colsep, rowsep);
                     Page.Response.Write(strRes);
                     return true;
                 }
@@ -179,7 +179,7 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                     sb.Append(dt.Rows[j][i].ToString()).Append(colsep);
                 }
             }
-            strbox = sb.ToString(0, sb.Length);
+            strbox = sb.ToString();
         }
         catch (Exception ex)
         {
