@@ -29,14 +29,14 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                 string requestType = Request.QueryString["type"];
                 if ((requestType == "1" || requestType == "2") && (Request.QueryString["enct"] != null))
                 {
-                    string encyptedParameter = Request.QueryString["enct"];
+                    string encryptedParameter = Request.QueryString["enct"];
                     if (requestType == "1")
                     {
                         string queryString = string.Empty;
                         byte[] data = null;
                         try
                         {
-                            data = Convert.FromBase64String(encyptedParameter);
+                            data = Convert.FromBase64String(encryptedParameter);
                         }
                         catch
                         { }
@@ -50,7 +50,7 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                     else if (requestType == "2")
                     {
 
-                        nvQS = HttpUtility.ParseQueryString(FT.TradingBL.CommonMethods.DecryptTDES(encyptedParameter, ConfigManager.WAVE_API_KEY));
+                        nvQS = HttpUtility.ParseQueryString(FT.TradingBL.CommonMethods.DecryptTDES(encryptedParameter, ConfigManager.WAVE_API_KEY));
                         ErrorLog.WriteLog("SurveillanceMeasure.aspx", "2.SurveillanceMeasureParameter", MaskPassword(nvQS));
                     }
                 }
@@ -105,12 +105,12 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                     strVersion = nvQS["Version"].Trim();
                 }
 
-                string[] ss = colSeq.Trim().Split('|');
-                if (ss.Length > 1)
+                string[] columnNames = colSeq.Trim().Split('|');
+                if (columnNames.Length > 1)
                 {
-                    for (int i = 0; i < ss.Length; i++)
+                    for (int i = 0; i < columnNames.Length; i++)
                     {
-                        dtNew.Columns.Add(ss[i].Trim());
+                        dtNew.Columns.Add(columnNames[i].Trim());
                     }
                 }
 
@@ -130,9 +130,9 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                     {
                         DataRow dr = dtNew.NewRow();
                         dtNew.Rows.Add(dr);
-                        for (int j = 0; j < ss.Length; j++)
+                        for (int j = 0; j < columnNames.Length; j++)
                         {
-                            dtNew.Rows[i][ss[j].Trim()] = ds.Tables[0].Rows[i][ss[j].Trim()];
+                            dtNew.Rows[i][columnNames[j].Trim()] = ds.Tables[0].Rows[i][columnNames[j].Trim()];
                         }
                     }
 
@@ -164,7 +164,7 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
 
     public static string ProcessDataTable(DataTable dt, string colsep, string rowsep)
     {
-        string strbox = string.Empty;
+        string strResult = string.Empty;
         try
         {
             int colcount = dt.Columns.Count;
@@ -179,13 +179,13 @@ public partial class FrontEnd_SurveillanceMeasure :System.Web.UI.Page
                     sb.Append(dt.Rows[j][i].ToString()).Append(colsep);
                 }
             }
-            strbox = sb.ToString();
+            strResult = sb.ToString();
         }
         catch (Exception ex)
         {
             LogWriter.WriteLog("SurveillanceMeasure.aspx", "Page_Load", ex.ToString(), "FE");
         }
-        return strbox;
+        return strResult;
     }
 
     private string DBIP = "";
